@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using log4net.Core;
 using log4net.Util;
 
@@ -110,12 +111,14 @@ namespace Valnenix.Logging
 
         #region Verbose
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Verbose(object message, Exception ex, MethodBase callingMethod = null)
         {
             if (IsVerboseEnabled)
                 Write(m_levelVerbose, message, ex, callingMethod ?? LogManager.GetCallingMethod());
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void VerboseFormat(string format, params object[] args)
         {
             if (IsVerboseEnabled)
@@ -126,12 +129,14 @@ namespace Valnenix.Logging
 
         #region Trace
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Trace(object message, Exception ex, MethodBase callingMethod = null)
         {
             if (IsTraceEnabled)
                 Write(m_levelTrace, message, ex, callingMethod ?? LogManager.GetCallingMethod());
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void TraceFormat(string format, params object[] args)
         {
             if (IsTraceEnabled)
@@ -142,12 +147,14 @@ namespace Valnenix.Logging
 
         #region Debug
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Debug(object message, Exception ex, MethodBase callingMethod = null)
         {
             if (IsDebugEnabled)
                 Write(m_levelDebug, message, ex, callingMethod ?? LogManager.GetCallingMethod());
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DebugFormat(string format, params object[] args)
         {
             if (IsDebugEnabled)
@@ -158,12 +165,14 @@ namespace Valnenix.Logging
 
         #region Info
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Info(object message, Exception ex, MethodBase callingMethod = null)
         {
             if (IsInfoEnabled)
                 Write(m_levelInfo, message, ex, callingMethod ?? LogManager.GetCallingMethod());
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void InfoFormat(string format, params object[] args)
         {
             if (IsInfoEnabled)
@@ -174,12 +183,14 @@ namespace Valnenix.Logging
 
         #region Warn
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Warn(object message, Exception ex, MethodBase callingMethod = null)
         {
             if (IsWarnEnabled)
                 Write(m_levelWarn, message, ex, callingMethod ?? LogManager.GetCallingMethod());
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void WarnFormat(string format, params object[] args)
         {
             if (IsWarnEnabled)
@@ -190,12 +201,14 @@ namespace Valnenix.Logging
 
         #region Error
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Error(object message, Exception ex, MethodBase callingMethod = null)
         {
             if (IsErrorEnabled)
                 Write(m_levelError, message, ex, callingMethod ?? LogManager.GetCallingMethod());
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ErrorFormat(string format, params object[] args)
         {
             if (IsErrorEnabled)
@@ -206,12 +219,14 @@ namespace Valnenix.Logging
 
         #region Fatal
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Fatal(object message, Exception ex, MethodBase callingMethod = null)
         {
             if (IsFatalEnabled)
                 Write(m_levelFatal, message, ex, callingMethod ?? LogManager.GetCallingMethod());
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void FatalFormat(string format, params object[] args)
         {
             if (IsFatalEnabled)
