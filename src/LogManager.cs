@@ -48,14 +48,12 @@ namespace Valnenix.Logging
         {
             //if log4net is configured in code no need for XMLConfigurator caller create log first. If its configured in XML and if we call XMLConfigurator.Configure that closes all log appenders like message center.
             TurnOnXmlConfig();
-            var logger = new Valnenix.Logging.Logger(LoggerManager.GetLogger(System.Reflection.Assembly.GetCallingAssembly(), FormatTypeName(type)), type);
-            return logger;
+            return new Valnenix.Logging.Logger(LoggerManager.GetLogger(System.Reflection.Assembly.GetCallingAssembly(), FormatTypeName(type)), type);
         }
 
         public static ILog GetLogger(log4net.ILog innerLogger, System.Type type)
         {
-            var logger = new Valnenix.Logging.Logger(((ILoggerWrapper)innerLogger).Logger, type);
-            return logger;
+            return new Valnenix.Logging.Logger(innerLogger.Logger, type);
         }
 
         /// <summary>
@@ -67,8 +65,7 @@ namespace Valnenix.Logging
         {
             //if log4net is configured in code no need for XMLConfigurator caller create log first. If its configured in XML and if we call XMLConfigurator.Configure that closes all log appenders like message center.
             TurnOnXmlConfig();
-            var logger = new Valnenix.Logging.Logger(LoggerManager.GetLogger(System.Reflection.Assembly.GetCallingAssembly(), typeName), typeName);
-            return logger;
+            return new Valnenix.Logging.Logger(LoggerManager.GetLogger(System.Reflection.Assembly.GetCallingAssembly(), typeName), typeName);
         }
 
         private static void TurnOnXmlConfig()
