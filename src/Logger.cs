@@ -250,10 +250,10 @@ namespace Valnenix.Logging
 
         protected virtual void AddMethodProperties(LoggingEvent loggingEvent, string TypeName, MethodBase callingMethod)
         {
-            loggingEvent.Properties["type"] = this.TypeName;
+            loggingEvent.Properties[LogProperties.TYPE] = this.TypeName;
 
             if (callingMethod != null)
-                loggingEvent.Properties["method"] = AlignUnifiedColumns(this.TypeName, callingMethod.GetMethodName());
+                loggingEvent.Properties[LogProperties.METHOD] = AlignUnifiedColumns(this.TypeName, callingMethod.GetMethodName());
         }
 
         /// <summary>
@@ -322,7 +322,7 @@ namespace Valnenix.Logging
             // return the right column with computed extra indent
             // indent is calculated using target 70 - left column count.
             if (leftColumn.Length + rightColumn.Length + 1 < 70)
-                return rightColumn.PadRight(70 - leftColumn.Length + 0, ' ');
+                return rightColumn.PadRight(70 - leftColumn.Length, ' ');
             else return rightColumn;
         }
     }
