@@ -20,7 +20,7 @@ namespace Valnenix.Logging
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Logger" /> class
-        /// with the specified type and a repository specific <see cref="ILogger" />.  ( <paramref name="TypeName" /> namespace + <param name="TypeName" /> name )
+        /// with the specified type and a repository specific <see cref="ILogger" />.  ( <paramref name="type" /> namespace + <paramref name="type" /> name )
         /// </summary>
         /// <param name="innerLogger"> A repository specific <see cref="ILogger" />. </param>
         /// <param name="type"></param>
@@ -248,7 +248,7 @@ namespace Valnenix.Logging
             InnerLogger.Log(loggingEvent);
         }
 
-        protected virtual void AddMethodProperties(LoggingEvent loggingEvent, string TypeName, MethodBase callingMethod)
+        protected virtual void AddMethodProperties(LoggingEvent loggingEvent, string typeName, MethodBase callingMethod)
         {
             loggingEvent.Properties[LogProperties.TYPE] = this.TypeName;
 
